@@ -20,7 +20,7 @@ public sealed class CancClient : IDisposable {
   string? token=Environment.GetEnvironmentVariable("CANC_API_TOKEN");
   string? configuredBase=Environment.GetEnvironmentVariable("CANC_API_BASE_URL")??"";
   // Plain http is accepted only for loopback hosts.
-  if(!Uri.TryCreate(configuredBase,UriKind.Absolute,out var baseUri)||(baseUri.Scheme!="https"&&(baseUri.Scheme!="http"||(baseUri.Host!="localhost"&&baseUri.Host!="127.0.0.1"&&baseUri.Host!="[::1]"))||baseUri.UserInfo!=""||baseUri.Query!=""||baseUri.Fragment!=""||string.IsNullOrWhiteSpace(token)||token.Contains('\r'))||token.Contains('\n'))throw new InvalidOperationException("CANC configuration unavailable");
+  if(!Uri.TryCreate(configuredBase,UriKind.Absolute,out var baseUri)||(baseUri.Scheme!="https"&&(baseUri.Scheme!="http"||(baseUri.Host!="localhost"&&baseUri.Host!="127.0.0.1"&&baseUri.Host!="[::1]"))||baseUri.UserInfo!=""||baseUri.Query!=""||baseUri.Fragment!=""||string.IsNullOrWhiteSpace(token)||token.Contains('\r')||token.Contains('\n')))throw new InvalidOperationException("CANC configuration unavailable");
   using var request=new HttpRequestMessage(HttpMethod.Get,configuredBase.TrimEnd('/')+"/enterprise/addresses/"+Uri.EscapeDataString(code));
   request.Headers.Accept.ParseAdd("application/json"); request.Headers.Authorization=new AuthenticationHeaderValue("Bearer",token);
   using var response=await client.SendAsync(request,cancellationToken);
