@@ -18,7 +18,7 @@ public sealed class CancClient : IDisposable {
   // 128 characters.
   if(code.Length==0)return null; if(code.Length>128||!Regex.IsMatch(code,"\\A[A-Z0-9]+(?:-[A-Z0-9]+)*\\z"))throw new ArgumentException("CANC invalid code");
   string? token=Environment.GetEnvironmentVariable("CANC_API_TOKEN");
-  string? configuredBase=Environment.GetEnvironmentVariable("CANC_API_BASE_URL")??"";
+  string configuredBase=Environment.GetEnvironmentVariable("CANC_API_BASE_URL")??"";
   // Plain http is accepted only for loopback hosts.
   if(!Uri.TryCreate(configuredBase,UriKind.Absolute,out var baseUri)||(baseUri.Scheme!="https"&&(baseUri.Scheme!="http"||(baseUri.Host!="localhost"&&baseUri.Host!="127.0.0.1"&&baseUri.Host!="[::1]"))||baseUri.UserInfo!=""||baseUri.Query!=""||baseUri.Fragment!=""||string.IsNullOrWhiteSpace(token)||token.Contains('\r')||token.Contains('\n')))throw new InvalidOperationException("CANC configuration unavailable");
   using var request=new HttpRequestMessage(HttpMethod.Get,configuredBase.TrimEnd('/')+"/enterprise/addresses/"+Uri.EscapeDataString(code));
